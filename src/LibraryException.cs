@@ -5,7 +5,6 @@ using System.Runtime.Serialization;
 using config = System.Configuration;
 using BrariVan.Core.BOM;
 using BrariVan.Core.BOM.Library;
-using BrariVan.Core.BOM.Historical;
 using BrariVan.Core.BOM.Administration;
 using BrariVan.Core.DataAccess;
 using BrariVan.Core.Credential;
