@@ -49,6 +49,7 @@ namespace BrariVan.Business.Library.Tests
         public void FactoryHandsOutAnInterceptorFromTheShippedDeploymentSpec()
         {
             RestoreShippedConfiguration();
+            Assert.IsType<LibraryInterceptor>(LibraryFactory.GetInstance(LibraryTests.All));
             Library library = LibraryFactory.GetInstance(LibraryTests.All, "elsewhere", 8080);
             Assert.IsType<LibraryInterceptor>(library);
             InstanceInformation information = library.GetInstanceInformation();
