@@ -1,8 +1,6 @@
 using System;
 using System.Diagnostics;
-using system = System;
 using System.Runtime.Serialization;
-using config = System.Configuration;
 using BrariVan.Core.BOM;
 using BrariVan.Core.BOM.Library;
 using BrariVan.Core.BOM.Administration;
@@ -48,7 +46,7 @@ namespace BrariVan.Business.Library
         /// <param name="wrappedException">The exception that originally caused this error to be thrown.</param>
         /// <param name="code">The error code object for specific error conditions within the 'LibraryException'.</param>
         /// <param name="parameters">Additional objects to be included within the error message.</param>
-        public LibraryException(system::Exception wrappedException, ErrorCode code, params object[] parameters)
+        public LibraryException(Exception wrappedException, ErrorCode code, params object[] parameters)
             : base(wrappedException, code, parameters)
         {
         }
@@ -57,7 +55,7 @@ namespace BrariVan.Business.Library
         /// Initializes a new instance of the 'LibraryException' class.
         /// </summary>
         /// <param name="wrappedException">The exception that originally caused this error to be thrown.</param>
-        public LibraryException(system::Exception wrappedException)
+        public LibraryException(Exception wrappedException)
             : base(wrappedException)
         {
         }

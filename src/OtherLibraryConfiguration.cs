@@ -1,4 +1,3 @@
-using system = System;
 using System.Diagnostics;
 using BrariVan.Core.Configuration;
 
